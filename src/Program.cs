@@ -12,10 +12,10 @@ internal class Program
 
         // The round trip overwrites both XML files with fresh exports before re-importing them, so
         // any hand edits there are lost.
-        var data1 = CashShopPackage.ReadFromBinary(binPath);
-        CashShopPackage.ExportToXml(tablesXmlPath, webDataXmlPath, data1);
-        var data2 = CashShopPackage.ImportFromXml(tablesXmlPath, webDataXmlPath);
-        CashShopPackage.WriteToBinary(rebuiltBinPath, data2);
+        var binData = CashShopPackage.ReadFromBinary(binPath);
+        CashShopPackage.ExportToXml(tablesXmlPath, webDataXmlPath, binData);
+        var xmlData = CashShopPackage.ImportFromXml(tablesXmlPath, webDataXmlPath);
+        CashShopPackage.WriteToBinary(rebuiltBinPath, xmlData);
 
         var origBytes = System.IO.File.ReadAllBytes(binPath);
         var rebuiltBytes = System.IO.File.ReadAllBytes(rebuiltBinPath);
